@@ -1,0 +1,62 @@
+using System.Diagnostics.CodeAnalysis;
+using NIPO.Attributes;
+using NIPO.Data;
+
+namespace NIPO.Plugins
+{
+    /// <summary>
+    /// A class for processing Plugins.
+    /// </summary>
+    public abstract class ProcessingPlugin : IPOPlugin
+    {
+        /// <summary>
+        /// Raises internal Data <see cref="NIPOEventHandler"/>, if any
+        /// are registered.
+        /// <seealso cref="Plugin.ConfigurationObject"/>
+        /// <seealso cref="PluginConfiguration.AsynchronousInvoke"/>
+        /// </summary>
+        /// <param name="dto">The DTO to raise.</param>
+        protected void RaiseNewData(DataTransferObject dto)
+        {
+            if (NewData != null)
+            {
+                // A null configuration counts as asynchronous, matching the PluginConfiguration
+                // default.
+                if (ConfigurationObject == null ||
+                    ConfigurationObject.AsynchronousInvoke)
+                {
+                    // BeginInvoke needs exactly one subscriber: with a multicast delegate it
+                    // throws ArgumentException. No EndInvoke is called, so handler exceptions are
+                    // lost.
+                    NewData.BeginInvoke(this, new NIPOEventArgs(dto, ID), null, null);
+                }
+                else
+                {
+                    NewData.Invoke(this, new NIPOEventArgs(dto, ID));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Called when this processing plugin receive data
+        /// from a preceeding PlugIn.
+        /// </summary>
+		/// <param name="sender">
+		/// The sender (the <see cref="NIPO.Plugins.Plugin"/> object).
+		/// </param>
+        /// <param name="e">The <see cref="NIPO.Data.NIPOEventArgs"/> instance containing the event data.</param>
+        public abstract void ProcessData(object sender, NIPOEventArgs e);
+
+		/// <summary>
+		/// Happens when new Data is available.
+		/// </summary>
+        [DataEvent]
+        [SuppressMessage(
+            "Microsoft.Design",
+            "CA1030:UseEventsWhereAppropriate",
+            Justification =
+                "Supressing since this event is raised by calling " +
+                "RaiseNewData.")]
+    	public event NIPOEventHandler NewData;
+    }
+}
