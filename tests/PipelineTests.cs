@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using NIPO.Data;
+using NIPO.Plugins;
+using Xunit;
+
+namespace NIPO.Tests
+{
+    public class PipelineTests : ControllerTest
+    {
+        [Fact]
+        public void SynchronousPipelineDeliversProcessedValuesInOrder()
+        {
+            var input = new NumberInput { Values = new[] { 1, 2, 3 }, ConfigurationObject = Sync() };
+            var processing = new Calculator { ConfigurationObject = Sync() };
+            var output = new Collector();
+            Controller.AddInputPlugIn(input);
+            Controller.AddProcessingPlugin(processing);
+            Controller.AddOutputPlugin(output);
+
+            Controller.Start();
+            Controller.Stop();
+
+            Assert.Equal(new List<int> { 2, 4, 6 }, output.Values);
+            Assert.Equal(input.ID + 1, processing.ID);
+            Assert.Equal(processing.ID + 1, output.ID);
+        }
+
+        [Fact]
+        public void StartRefusesAnIncompleteOrUnconfiguredPipeline()
+        {
+            Controller.AddOutputPlugin(new Collector());
+            Assert.Throws<InvalidOperationException>(() => Controller.Start());
+
+            Controller.Clear();
+            Controller.AddInputPlugIn(new NumberInput());
+            Assert.Throws<InvalidOperationException>(() => Controller.Start());
+
+            Controller.AddInputPlugIn(new NumberInput { Configured = false });
+            Controller.AddOutputPlugin(new Collector());
+            Assert.Throws<Exception>(() => Controller.Start());
+        }
+
+        [Fact]
+        public void InputAndOutputAgreeOnTheFirstAcceptedFormat()
+        {
+            var text = new GenericDTO<string>("", "text", 0, DateTime.Now);
+            var number = Number(0);
+            var input = new CheckingInput { Values = new[] { 5 }, ConfigurationObject = Sync() };
+            input.Offered.AddRange(new DataTransferObject[] { text, number });
+            var output = new CheckingOutput();
+            Controller.AddInputPlugIn(input);
+            Controller.AddOutputPlugin(output);
+
+            Controller.Start();
+            Controller.Stop();
+
+            Assert.Same(number, input.Delivered);
+            Assert.Same(number, output.Expected);
+            Assert.Equal(new List<int> { 5 }, output.Values);
+        }
+
+        [Fact]
+        public void ACheckingProcessingPluginNegotiatesWithBothSides()
+        {
+            var number = Number(0);
+            var processed = Number(0);
+            var input = new CheckingInput();
+            input.Offered.AddRange(new DataTransferObject[] { new GenericDTO<string>("", "text", 0, DateTime.Now), number });
+            var processing = new CheckingCalculator();
+            processing.Offered.Add(processed);
+            var output = new CheckingOutput();
+            Controller.AddInputPlugIn(input);
+            Controller.AddProcessingPlugin(processing);
+            Controller.AddOutputPlugin(output);
+
+            Controller.Start();
+            Controller.Stop();
+
+            Assert.Same(number, input.Delivered);
+            Assert.Same(number, processing.Expected);
+            Assert.Same(processed, processing.Delivered);
+            Assert.Same(processed, output.Expected);
+        }
+
+        [Fact]
+        public void NoAcceptedFormatIsNotSupported()
+        {
+            var input = new CheckingInput();
+            input.Offered.Add(Number(0));
+            Controller.AddInputPlugIn(input);
+            Controller.AddOutputPlugin(new CheckingOutput { Accepted = new[] { typeof(double) } });
+            Assert.Throws<NotSupportedException>(() => Controller.Start());
+
+            Controller.AddProcessingPlugin(new CheckingCalculator());
+            Assert.Throws<NotSupportedException>(() => Controller.Start());
+        }
+
+        [Fact]
+        public void PluginTypesMapBothWays()
+        {
+            Assert.Equal(typeof(InputPlugin), Plugin.GetType(PlugInType.Input));
+            Assert.Equal(typeof(ServicePlugin), Plugin.GetType(PlugInType.Service));
+            Assert.Equal(PlugInType.Processing, Plugin.GetType(typeof(Calculator)));
+            Assert.Equal(PlugInType.Output, Plugin.GetType(typeof(CheckingOutput)));
+            Assert.Throws<ArgumentException>(() => Plugin.GetType(typeof(string)));
+        }
+    }
+}
