@@ -26,6 +26,28 @@ namespace NIPO.Tests
             Assert.Equal(processing.ID + 1, output.ID);
         }
 
+        [Theory]
+        [InlineData(false, new[] { 3, 4, 5, 6 })]
+        [InlineData(true, new[] { 6, 8, 10, 12 })]
+        public void AsynchronousDeliveryReachesEveryOutput(bool withProcessing, int[] expected)
+        {
+            var first = new Collector();
+            var second = new Collector();
+            Controller.AddInputPlugIn(new NumberInput { Values = new[] { 3, 4, 5, 6 } });
+            if (withProcessing)
+            {
+                Controller.AddProcessingPlugin(new Calculator());
+            }
+            Controller.AddOutputPlugin(first);
+            Controller.AddOutputPlugin(second);
+
+            Controller.Start();
+            Controller.Stop();
+
+            Assert.Equal(expected, first.WaitFor(4));
+            Assert.Equal(expected, second.WaitFor(4));
+        }
+
         [Fact]
         public void StartRefusesAnIncompleteOrUnconfiguredPipeline()
         {

@@ -95,10 +95,12 @@ namespace NIPO.Plugins {
     protected void RaiseNewData(DataTransferObject dto) {
       // When no subscriber is present, the data is dropped silently.
       if (_newData != null) {
-        // With no configuration, handlers run asynchronously. Delegate BeginInvoke needs a single
-        // subscriber and is not supported on .NET Core.
+        // With no configuration, handlers run asynchronously, each begun on its own, since
+        // delegate BeginInvoke takes a single target. It is not supported on .NET Core.
         if (ConfigurationObject == null || ConfigurationObject.AsynchronousInvoke) {
-          _newData.BeginInvoke(this, new NIPOEventArgs(dto, ID), null, null);
+          foreach (NIPOEventHandler handler in _newData.GetInvocationList()) {
+            handler.BeginInvoke(this, new NIPOEventArgs(dto, ID), null, null);
+          }
         }
         else {
           _newData.Invoke(this, new NIPOEventArgs(dto, ID));

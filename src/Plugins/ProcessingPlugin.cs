@@ -25,10 +25,12 @@ namespace NIPO.Plugins
                 if (ConfigurationObject == null ||
                     ConfigurationObject.AsynchronousInvoke)
                 {
-                    // BeginInvoke needs exactly one subscriber: with a multicast delegate it
-                    // throws ArgumentException. No EndInvoke is called, so handler exceptions are
-                    // lost.
-                    NewData.BeginInvoke(this, new NIPOEventArgs(dto, ID), null, null);
+                    // BeginInvoke takes a single target, so each subscriber is begun on its
+                    // own. No EndInvoke is called, so handler exceptions are lost.
+                    foreach (NIPOEventHandler handler in NewData.GetInvocationList())
+                    {
+                        handler.BeginInvoke(this, new NIPOEventArgs(dto, ID), null, null);
+                    }
                 }
                 else
                 {
