@@ -122,8 +122,14 @@ namespace NIPO.Tests
     /// </summary>
     public class Collector : OutputPlugin
     {
+        public static Collector Last;
         public readonly List<int> Values = new List<int>();
         public int Resets;
+
+        public Collector()
+        {
+            Last = this;
+        }
 
         public override PluginConfiguration ConfigurationObject { get; set; }
 

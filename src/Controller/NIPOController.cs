@@ -400,7 +400,7 @@ namespace NIPO.Controller
 						binaryFormatter.Serialize(fileStream, p.GetType());
 						binaryFormatter.Serialize(
 							fileStream,
-							p.ConfigurationObject);
+							p.ConfigurationObject ?? new PluginConfiguration());
 					}
 
 					return true;
@@ -423,7 +423,7 @@ namespace NIPO.Controller
 		/// <exception cref="ArgumentException">
 		///  If the file does not exist.
 		/// </exception>
-		private static NIPOController Load(FileInfo info)
+		public static NIPOController Load(FileInfo info)
 		{
 			if (!info.Exists)
 			{

@@ -60,7 +60,7 @@ namespace NIPO.Plugins.Extension
 			get
 			{
 				// Always null, so RaiseNewData from the chain is always asynchronous, and Store
-				// saves a null configuration for it.
+				// saves a default configuration for it.
 				return null;
 			}
 
