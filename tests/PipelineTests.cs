@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using NIPO.Data;
 using NIPO.Plugins;
 using Xunit;
@@ -24,6 +25,26 @@ namespace NIPO.Tests
             Assert.Equal(new List<int> { 2, 4, 6 }, output.Values);
             Assert.Equal(input.ID + 1, processing.ID);
             Assert.Equal(processing.ID + 1, output.ID);
+        }
+
+        [Fact]
+        public void AnObserverSeesThePipelinesData()
+        {
+            var output = new Collector();
+            var observer = new WatchingObserver();
+            Controller.AddInputPlugIn(new NumberInput { Values = new[] { 1, 2, 3 }, ConfigurationObject = Sync() });
+            Controller.AddProcessingPlugin(new Calculator { ConfigurationObject = Sync() });
+            Controller.AddOutputPlugin(output);
+            Controller.AddObserver(observer);
+
+            Controller.Start();
+            Controller.Stop();
+
+            Assert.True(observer.ByName > 0);
+            Assert.True(observer.ByType > 0);
+            Assert.True(observer.ByAttribute > 0);
+            Assert.Equal(new[] { 1, 2, 3, 4, 6 }, observer.Seen.Distinct().OrderBy(v => v));
+            Assert.Equal(new List<int> { 2, 4, 6 }, output.Values);
         }
 
         [Theory]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using NIPO.Attributes;
 using NIPO.Controller;
 using NIPO.Data;
 using NIPO.Plugins;
@@ -263,6 +264,44 @@ namespace NIPO.Tests
         protected override int Branch(ref NIPOEventArgs e)
         {
             return ((GenericDTO<int>)e.Data).Value % 3;
+        }
+    }
+
+    /// <summary>
+    /// Registers for the pipeline's data events by name and plugin type, by declaring type and by
+    /// attribute, and records the values it sees.
+    /// </summary>
+    public class WatchingObserver : ObserverPlugin
+    {
+        public readonly List<int> Seen = new List<int>();
+        public int ByName;
+        public int ByType;
+        public int ByAttribute;
+
+        public override PluginConfiguration ConfigurationObject { get; set; }
+
+        public override bool IsConfigured
+        {
+            get { return true; }
+        }
+
+        public override void Dispose()
+        {
+        }
+
+        protected override void Initialize()
+        {
+            ByName = EventRegistrar.Instance.RegisterEventHandler("^NewData$", PlugInType.Input, Watch);
+            ByType = EventRegistrar.Instance.RegisterEventHandler("Data", typeof(Calculator), Watch);
+            ByAttribute = EventRegistrar.Instance.RegisterEventHandler(new DataEventAttribute(), Watch);
+        }
+
+        private void Watch(object sender, NIPOEventArgs e)
+        {
+            lock (Seen)
+            {
+                Seen.Add(((GenericDTO<int>)e.Data).Value);
+            }
         }
     }
 

@@ -567,6 +567,8 @@ namespace NIPO.Controller
 						break;
 					}
 			}
+
+			EventRegistrar.Instance.AddPlugin(plugin);
 		}
 
 		/// <summary>
