@@ -24,5 +24,15 @@ namespace NIPO.Tests
             Assert.Equal(new[] { "CheckingOutput", "Collector" }, outputs.Select(t => t.Name).OrderBy(n => n));
             Assert.Null(NIPOController.SearchPlugIns(Path.Combine(folder.FullName, "Missing.dll"), PlugInType.Input));
         }
+
+        [Fact]
+        public void LoadPlugInCreatesADirectSubclassOfTheSearchedBase()
+        {
+            var input = NIPOController.LoadPlugIn(AssemblyPath, typeof(NumberInput).FullName, PlugInType.Input);
+
+            Assert.IsAssignableFrom<InputPlugin>(input);
+            Assert.Equal(typeof(NumberInput).FullName, input.GetType().FullName);
+            Assert.Null(NIPOController.LoadPlugIn(AssemblyPath, typeof(NumberInput).FullName, PlugInType.Output));
+        }
     }
 }

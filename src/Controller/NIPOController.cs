@@ -176,10 +176,7 @@ namespace NIPO.Controller
 
                 foreach (Type plugin in assembly.GetExportedTypes())
                 {
-                    // The test is on BaseType, so the plugin must sit at least two levels below
-                    // the searched base (for example Foo : MyInput : InputPlugin); a direct
-                    // subclass of InputPlugin does not match.
-                    if (plugin.BaseType != null && plugin.FullName.Equals(fullName) && plugin.BaseType.IsSubclassOf(searchingType))
+                    if (plugin.FullName.Equals(fullName) && plugin.IsSubclassOf(searchingType))
                     {
                         // The name is matched with case, but the instance is created ignoring
                         // case.
