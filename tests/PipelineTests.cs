@@ -140,6 +140,25 @@ namespace NIPO.Tests
         }
 
         [Fact]
+        public void ResetResetsEveryPipelinePlugin()
+        {
+            var input = new NumberInput();
+            var processing = new Calculator();
+            var output = new Collector();
+            Controller.AddInputPlugIn(input);
+            Controller.AddProcessingPlugin(processing);
+            Controller.AddOutputPlugin(output);
+            Controller.Reset();
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { input.Resets, processing.Resets, output.Resets });
+
+            Controller.Clear();
+            Controller.AddInputPlugIn(input);
+            Controller.AddOutputPlugin(output);
+            Controller.Reset();
+            Assert.Equal(new[] { 2, 1, 2 }, new[] { input.Resets, processing.Resets, output.Resets });
+        }
+
+        [Fact]
         public void PluginTypesMapBothWays()
         {
             Assert.Equal(typeof(InputPlugin), Plugin.GetType(PlugInType.Input));

@@ -44,9 +44,10 @@ namespace NIPO.Controller
 			{
                 p.Reset();
 			}
-			// Called without a null check, so Reset throws when no processing plugin has been
-			// added.
-			_instance.ProcessingPlugin.Reset();
+			if (_instance.ProcessingPlugin != null)
+			{
+				_instance.ProcessingPlugin.Reset();
+			}
 		}
 
 		/// <summary>
