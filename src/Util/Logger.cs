@@ -26,6 +26,7 @@ namespace NIPO.Util {
       // Level.All lets every level through at the appender, so filtering is left to the logger
       // levels checked in the write methods.
       fileAppender.Threshold = Level.All;
+      fileAppender.ActivateOptions();
       BasicConfigurator.Configure(fileAppender);
     }
 
