@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using NIPO.Data;
 using NIPO.Plugins;
+using NIPO.Plugins.Extension;
 using Xunit;
 
 namespace NIPO.Tests
@@ -67,6 +69,44 @@ namespace NIPO.Tests
 
             Assert.Equal(expected, first.WaitFor(4));
             Assert.Equal(expected, second.WaitFor(4));
+        }
+
+        [Theory]
+        [InlineData("plain", new[] { 1, 2, 3 }, new[] { 2, 4, 6 })]
+        [InlineData("chain", new[] { 1, 2 }, new[] { 3, 5 })]
+        [InlineData("branch", new[] { 3, 4, 5 }, new[] { 30, 400 })]
+        public void StartingAgainDeliversEachItemOnceARun(string kind, int[] values, int[] expected)
+        {
+            ProcessingPlugin processing = new Calculator { ConfigurationObject = Sync() };
+            if (kind == "chain")
+            {
+                var chain = new ProcessingChainPlugin();
+                chain.AddPlugin(processing);
+                chain.AddPlugin(new Calculator { Factor = 1, Offset = 1, ConfigurationObject = Sync() });
+                processing = chain;
+            }
+            else if (kind == "branch")
+            {
+                processing = new ModuloBranch();
+            }
+            var output = new Collector();
+            var observer = new WatchingObserver();
+            Controller.AddInputPlugIn(new NumberInput { Values = values, ConfigurationObject = Sync() });
+            Controller.AddProcessingPlugin(processing);
+            Controller.AddOutputPlugin(output);
+            Controller.AddObserver(observer);
+
+            for (int run = 1; run <= 2; run++)
+            {
+                Controller.Start();
+                Controller.Stop();
+                output.WaitFor(run * expected.Length);
+            }
+            Thread.Sleep(200);
+
+            Assert.Equal(expected.Concat(expected).OrderBy(v => v), output.Values.OrderBy(v => v));
+            var seen = values.Concat(expected);
+            Assert.Equal(seen.Concat(seen).OrderBy(v => v), observer.Seen.OrderBy(v => v));
         }
 
         [Fact]

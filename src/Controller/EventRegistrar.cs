@@ -298,8 +298,8 @@ namespace NIPO.Controller
                 if (found)
                 {
                     count++;
-                    // Unlike registration by name, there is no remove first, so repeated calls
-                    // attach the handler again.
+                    // Removing first keeps registration idempotent, as registration by name does.
+                    ei.RemoveEventHandler(p, handler);
                     ei.AddEventHandler(p, handler);
                 }
             }

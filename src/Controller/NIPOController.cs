@@ -306,12 +306,14 @@ namespace NIPO.Controller
 				// it, never by the inputs directly.
 				if (_instance.ProcessingPlugin != null)
 				{
+					p.NewData -= _instance.ProcessingPlugin.ProcessData;
 					p.NewData += _instance.ProcessingPlugin.ProcessData;
 				}
 				else
 				{
 					foreach (OutputPlugin ip in _instance.OutputPlugins)
 					{
+						p.NewData -= ip.OutputData;
 						p.NewData += ip.OutputData;
 					}
 				}
@@ -321,6 +323,7 @@ namespace NIPO.Controller
 			{
 				foreach (OutputPlugin p in _instance.OutputPlugins)
 				{
+					_instance.ProcessingPlugin.NewData -= p.OutputData;
 					_instance.ProcessingPlugin.NewData += p.OutputData;
 				}
 			}
@@ -342,8 +345,8 @@ namespace NIPO.Controller
 		{
 			_log.WriteInfo("Stopping NIPO instance");
 
-			// Handlers wired in Start are never removed, so calling Start again adds them a second
-			// time and each item is delivered twice.
+			// Handlers wired in Start stay attached; Start removes each before adding it, so a
+			// pipeline can be started again.
 			foreach (InputPlugin p in _instance.InputPlugins)
 			{
 				p.Stop();

@@ -50,12 +50,12 @@ namespace NIPO.Plugins.Extension {
     }
 
     /// <summary>
-    /// Each child plugin's output is routed to Merge. Calling this twice subscribes Merge twice,
-    /// and each result is then merged twice.
+    /// Each child plugin's output is routed to Merge, once however often this is called.
     /// </summary>
     protected internal override void Initialize() {
       foreach (KeyValuePair<int, ProcessingPlugin> plugin in ParallelPlugins) {
         plugin.Value.Initialize();
+        plugin.Value.NewData -= Merge;
         plugin.Value.NewData += Merge;
       }
     }

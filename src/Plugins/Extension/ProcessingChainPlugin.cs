@@ -93,14 +93,16 @@ namespace NIPO.Plugins.Extension
             {
                 for (int i = 0; i < _pluginChain.Count - 1; ++i)
                 {
-                    // Each link is wired on every Initialize; calling it twice doubles the
-                    // deliveries.
+                    // Each link is removed before it is wired, so Initialize may run again.
+                    _pluginChain[i].NewData -= _pluginChain[i + 1].ProcessData;
                     _pluginChain[i].NewData += _pluginChain[i + 1].ProcessData;
                 }
+                _pluginChain[_pluginChain.Count - 1].NewData -= ChainFinished;
                 _pluginChain[_pluginChain.Count - 1].NewData += ChainFinished;
             }
             else
             {
+                _pluginChain[0].NewData -= ChainFinished;
                 _pluginChain[0].NewData += ChainFinished;
             }
 
