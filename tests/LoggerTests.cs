@@ -23,6 +23,7 @@ namespace NIPO.Tests
             {
                 Assert.Contains("Starting NIPO instance", reader.ReadToEnd());
             }
+            file.Delete();
         }
     }
 }
