@@ -141,6 +141,21 @@ namespace NIPO.Tests
             Assert.Same(number, input.Delivered);
             Assert.Same(number, output.Expected);
             Assert.Equal(new List<int> { 5 }, output.Values);
+
+            // A processing plugin that checks nothing stands between them: no format is agreed.
+            Controller.Clear();
+            var feeding = new CheckingInput();
+            feeding.Offered.Add(number);
+            var behind = new CheckingOutput();
+            Controller.AddInputPlugIn(feeding);
+            Controller.AddProcessingPlugin(new Calculator());
+            Controller.AddOutputPlugin(behind);
+
+            Controller.Start();
+            Controller.Stop();
+
+            Assert.Null(feeding.Delivered);
+            Assert.Null(behind.Expected);
         }
 
         [Fact]
@@ -176,6 +191,14 @@ namespace NIPO.Tests
             Assert.Throws<NotSupportedException>(() => Controller.Start());
 
             Controller.AddProcessingPlugin(new CheckingCalculator());
+            Assert.Throws<NotSupportedException>(() => Controller.Start());
+
+            Controller.Clear();
+            var processing = new CheckingCalculator();
+            processing.Offered.Add(Number(0));
+            Controller.AddInputPlugIn(new NumberInput());
+            Controller.AddProcessingPlugin(processing);
+            Controller.AddOutputPlugin(new CheckingOutput { Agrees = false });
             Assert.Throws<NotSupportedException>(() => Controller.Start());
         }
 

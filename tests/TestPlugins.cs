@@ -201,6 +201,7 @@ namespace NIPO.Tests
     public class CheckingOutput : Collector, IInputChecker
     {
         public Type[] Accepted = { typeof(int) };
+        public bool Agrees = true;
         public DataTransferObject Expected;
 
         public ICollection<DataTransferObject> GetAcceptableInput(IEnumerable<DataTransferObject> possibleInput)
@@ -211,7 +212,7 @@ namespace NIPO.Tests
         public bool ExpectInput(DataTransferObject input, int pluginID)
         {
             Expected = input;
-            return true;
+            return Agrees;
         }
     }
 

@@ -581,12 +581,11 @@ namespace NIPO.Controller
 		{
 			// Inputs are only checked when the processing plugin is an IInputChecker; plugins that
 			// do not implement the checker interfaces are taken as compatible.
-			if (_instance.ProcessingPlugin != null
-				&& _instance.ProcessingPlugin is IInputChecker)
+			if (_instance.ProcessingPlugin != null)
 			{
 				foreach (InputPlugin p in _instance.InputPlugins)
 				{
-					if (p is IOutputChecker)
+					if (p is IOutputChecker && _instance.ProcessingPlugin is IInputChecker)
 					{
 						var supportedFormats =
 							(p as IOutputChecker).GetSupportedOutput();
@@ -666,13 +665,18 @@ namespace NIPO.Controller
 								return false;
 							}
 
-							(_instance.ProcessingPlugin as IOutputChecker).
-								DeliverOutput(acceptedFormats.First());
-
-							(p as IInputChecker).
+							if (!(_instance.ProcessingPlugin as IOutputChecker).
+								DeliverOutput(acceptedFormats.First()) ||
+								!(p as IInputChecker).
 								ExpectInput(
 									acceptedFormats.First(),
-									_instance.ProcessingPlugin.ID);
+									_instance.ProcessingPlugin.ID))
+							{
+								_log.WriteInfoFormat(
+									"Output {0} not compatible with Processing",
+									p.Name);
+								return false;
+							}
 
 							_log.WriteInfoFormat(
 								"Output {0} compatible with Processing",

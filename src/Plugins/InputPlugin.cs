@@ -93,17 +93,19 @@ namespace NIPO.Plugins {
     /// </summary>
     /// <param name="dto">The DTO.</param>
     protected void RaiseNewData(DataTransferObject dto) {
-      // When no subscriber is present, the data is dropped silently.
-      if (_newData != null) {
+      // When no subscriber is present, the data is dropped silently. The handlers are read once,
+      // so one removed meanwhile on another thread cannot leave a null behind the check.
+      NIPOEventHandler newData = _newData;
+      if (newData != null) {
         // With no configuration, handlers run asynchronously, each begun on its own, since
         // delegate BeginInvoke takes a single target. It is not supported on .NET Core.
         if (ConfigurationObject == null || ConfigurationObject.AsynchronousInvoke) {
-          foreach (NIPOEventHandler handler in _newData.GetInvocationList()) {
+          foreach (NIPOEventHandler handler in newData.GetInvocationList()) {
             handler.BeginInvoke(this, new NIPOEventArgs(dto, ID), null, null);
           }
         }
         else {
-          _newData.Invoke(this, new NIPOEventArgs(dto, ID));
+          newData.Invoke(this, new NIPOEventArgs(dto, ID));
         }
       }
     }

@@ -18,7 +18,10 @@ namespace NIPO.Plugins
         /// <param name="dto">The DTO to raise.</param>
         protected void RaiseNewData(DataTransferObject dto)
         {
-            if (NewData != null)
+            // The handlers are read once, so one removed meanwhile on another thread cannot
+            // leave a null behind the check.
+            NIPOEventHandler newData = NewData;
+            if (newData != null)
             {
                 // A null configuration counts as asynchronous, matching the PluginConfiguration
                 // default.
@@ -27,14 +30,14 @@ namespace NIPO.Plugins
                 {
                     // BeginInvoke takes a single target, so each subscriber is begun on its
                     // own. No EndInvoke is called, so handler exceptions are lost.
-                    foreach (NIPOEventHandler handler in NewData.GetInvocationList())
+                    foreach (NIPOEventHandler handler in newData.GetInvocationList())
                     {
                         handler.BeginInvoke(this, new NIPOEventArgs(dto, ID), null, null);
                     }
                 }
                 else
                 {
-                    NewData.Invoke(this, new NIPOEventArgs(dto, ID));
+                    newData.Invoke(this, new NIPOEventArgs(dto, ID));
                 }
             }
         }

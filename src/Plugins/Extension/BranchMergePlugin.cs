@@ -61,10 +61,13 @@ namespace NIPO.Plugins.Extension {
     }
 
     /// <summary>
-    /// Only the list is emptied. The child plugins are not disposed, and their NewData
-    /// subscriptions to Merge are left in place.
+    /// Each child plugin is detached from Merge and disposed, then the list is emptied.
     /// </summary>
     public override void Dispose() {
+      foreach (KeyValuePair<int, ProcessingPlugin> plugin in ParallelPlugins) {
+        plugin.Value.NewData -= Merge;
+        plugin.Value.Dispose();
+      }
       ParallelPlugins.Clear();
     }
 
