@@ -115,10 +115,20 @@ namespace NIPO.Plugins.Extension
         }
 
 		/// <summary>
-		/// Disposes the <see cref="ProcessingChainPlugin"/> class.
+		/// Disposes the <see cref="ProcessingChainPlugin"/> class: each link is unwired and
+		/// disposed, then the chain is emptied.
 		/// </summary>
 		public override void Dispose()
 		{
+			for (int i = 0; i < _pluginChain.Count; ++i)
+			{
+				if (i < _pluginChain.Count - 1)
+				{
+					_pluginChain[i].NewData -= _pluginChain[i + 1].ProcessData;
+				}
+				_pluginChain[i].NewData -= ChainFinished;
+				_pluginChain[i].Dispose();
+			}
 			_pluginChain.Clear();
 		}
 
