@@ -227,8 +227,7 @@ namespace NIPO.Controller
             int count = 0;
             foreach (Plugin p in _plugins)
             {
-                var lA = new List<Attribute> { attribute };
-                count += RegisteHandlerByAttributes(p, lA, handler);
+                count += RegisteHandlerByAttributes(p, new List<Attribute> { attribute }, handler);
             }
             return count;
         }
@@ -256,8 +255,7 @@ namespace NIPO.Controller
 			{
 				if (p.GetType().IsSubclassOf(Plugin.GetType(pluginType)))
 				{
-					var lA = new List<Attribute> { attribute };
-					count += RegisteHandlerByAttributes(p, lA, handler);
+					count += RegisteHandlerByAttributes(p, new List<Attribute> { attribute }, handler);
 				}
 			}
 			return count;

@@ -159,8 +159,7 @@ namespace NIPO.Controller
 
 				if (File.Exists(assemblyDll))
 				{
-					Assembly a = Assembly.LoadFile(assemblyDll);
-					return a;
+					return Assembly.LoadFile(assemblyDll);
 				}
 
 				if (File.Exists(assemblyExe))

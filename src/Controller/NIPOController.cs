@@ -311,10 +311,10 @@ namespace NIPO.Controller
 				}
 				else
 				{
-					foreach (OutputPlugin ip in _instance.OutputPlugins)
+					foreach (OutputPlugin outputPlugin in _instance.OutputPlugins)
 					{
-						p.NewData -= ip.OutputData;
-						p.NewData += ip.OutputData;
+						p.NewData -= outputPlugin.OutputData;
+						p.NewData += outputPlugin.OutputData;
 					}
 				}
 			}
@@ -452,11 +452,11 @@ namespace NIPO.Controller
 					Type current = (Type)binaryFormatter.Deserialize(fileStream);
 					// Needs a public parameterless constructor; the type's own category then
 					// decides which list the plugin joins.
-					var tmpObj = (Plugin)current.Assembly.CreateInstance(current.FullName);
+					var plugin = (Plugin)current.Assembly.CreateInstance(current.FullName);
 					var config = (PluginConfiguration)binaryFormatter.Deserialize(fileStream);
 
-					tmpObj.ConfigurationObject = config;
-                    controller.AddPlugin(tmpObj, Plugin.GetType(current));
+					plugin.ConfigurationObject = config;
+                    controller.AddPlugin(plugin, Plugin.GetType(current));
 				}
 
 				return controller;
@@ -689,22 +689,22 @@ namespace NIPO.Controller
 			{
 				// Without a processing plugin, every checking input is matched against every
 				// checking output, and each pair agrees on its own first accepted format.
-				foreach (InputPlugin exPlugIn in _instance.InputPlugins)
+				foreach (InputPlugin inputPlugin in _instance.InputPlugins)
 				{
-					var exInput =
-						exPlugIn as IOutputChecker;
+					var outputChecker =
+						inputPlugin as IOutputChecker;
 
-					if (exInput != null)
+					if (outputChecker != null)
 					{
-						var supportedFormats = exInput.GetSupportedOutput();
+						var supportedFormats = outputChecker.GetSupportedOutput();
 
-						foreach (OutputPlugin inPlugIn in _instance.OutputPlugins)
+						foreach (OutputPlugin outputPlugin in _instance.OutputPlugins)
 						{
-							var inInput = inPlugIn as IInputChecker;
+							var inputChecker = outputPlugin as IInputChecker;
 
-							if (inInput != null)
+							if (inputChecker != null)
 							{
-								var acceptedFormats = inInput.
+								var acceptedFormats = inputChecker.
 									GetAcceptableInput(supportedFormats);
 
 								if (acceptedFormats == null ||
@@ -712,23 +712,23 @@ namespace NIPO.Controller
 								{
 									_log.WriteInfoFormat(
 										"Output {0} not compatible with Input",
-										inPlugIn.Name);
+										outputPlugin.Name);
 									return false;
 								}
 
 								_log.WriteInfoFormat(
 									"Output {0} compatible with Input",
-									exPlugIn.Name);
+									inputPlugin.Name);
 
-								if (!exInput.DeliverOutput(
+								if (!outputChecker.DeliverOutput(
 									acceptedFormats.First()))
 								{
 									return false;
 								}
 
-								if (!inInput.ExpectInput(
+								if (!inputChecker.ExpectInput(
 									acceptedFormats.First(),
-									exPlugIn.ID))
+									inputPlugin.ID))
 								{
 									return false;
 								}
