@@ -165,7 +165,7 @@ namespace NIPO.Controller
             int count = 0;
             foreach (Plugin p in _plugins)
             {
-                count += RegisteHandlerByAttributes(p, eventAttributes, handler);
+                count += RegisterHandlerByAttributes(p, eventAttributes, handler);
             }
             return count;
         }
@@ -199,7 +199,7 @@ namespace NIPO.Controller
             {
                 if (p.GetType().IsSubclassOf(Plugin.GetType(pluginType)))
                 {
-                    count += RegisteHandlerByAttributes(
+                    count += RegisterHandlerByAttributes(
                         p,
                         eventAttributes,
                         handler);
@@ -227,7 +227,7 @@ namespace NIPO.Controller
             int count = 0;
             foreach (Plugin p in _plugins)
             {
-                count += RegisteHandlerByAttributes(p, new List<Attribute> { attribute }, handler);
+                count += RegisterHandlerByAttributes(p, new List<Attribute> { attribute }, handler);
             }
             return count;
         }
@@ -255,7 +255,7 @@ namespace NIPO.Controller
 			{
 				if (p.GetType().IsSubclassOf(Plugin.GetType(pluginType)))
 				{
-					count += RegisteHandlerByAttributes(p, new List<Attribute> { attribute }, handler);
+					count += RegisterHandlerByAttributes(p, new List<Attribute> { attribute }, handler);
 				}
 			}
 			return count;
@@ -267,12 +267,12 @@ namespace NIPO.Controller
 		/// Registers an event listener to all other plugin's events that
 		/// has the specified attributes.
 		/// </summary>
-		/// <param name="p">P.</param>
+		/// <param name="p">The plugin whose events are searched.</param>
 		/// <param name="eventAttributes">Attributes in use on the events being searched for. Note
 		/// that _all_ attributes must be found.</param>
 		/// <param name="handler">Event handler that will be added to matching events.</param>
 		/// <returns>Number of matching events that were found.</returns>
-		private static int RegisteHandlerByAttributes(
+		private static int RegisterHandlerByAttributes(
 			Plugin p,
 			IEnumerable<Attribute> eventAttributes,
 			NIPOEventHandler handler)

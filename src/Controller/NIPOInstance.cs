@@ -40,17 +40,17 @@ namespace NIPO.Controller {
     }
 
     /// <summary>
-    /// Gets the input _plugins.
+    /// Gets the input plugins.
     /// </summary>
-    /// <value>The input _plugins.</value>
+    /// <value>The input plugins.</value>
     internal ICollection<InputPlugin> InputPlugins {
       get { return _inputPlugins; }
     }
 
     /// <summary>
-    /// Gets the output _plugins.
+    /// Gets the output plugins.
     /// </summary>
-    /// <value>The output _plugins.</value>
+    /// <value>The output plugins.</value>
     internal ICollection<OutputPlugin> OutputPlugins {
       get { return _outputPlugins; }
     }
